@@ -182,9 +182,10 @@ namespace NFS16_Cinematic_Tools
                     if (line != null)
                     {
                         // Each received line marks data as flowing and restarts the 0.5-second
-                        // timer that clears the flag.
+                        // timer that clears the flag (Start alone does nothing on a running timer).
                         PipeReceivingData = true;
                         CommParser(line);
+                        this.ReceiveDataTimer.Stop();
                         this.ReceiveDataTimer.Start();
                     }
                 }
