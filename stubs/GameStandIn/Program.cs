@@ -13,7 +13,7 @@ namespace GameStandIn
     {
         public static void Main()
         {
-            var commands = new Thread(ServeCommands);
+            var commands = new Thread(() => ServeCommands(Console.Write));
             commands.Start();
 
             using (var pipe = new NamedPipeClientStream(".", "NFSMessageSender", PipeDirection.Out))
@@ -32,8 +32,8 @@ namespace GameStandIn
         }
 
         // The tool connects once for each command and does not close its end, so each connection
-        // gets one read.
-        private static void ServeCommands()
+        // gets one read, handed to received.
+        public static void ServeCommands(Action<string> received)
         {
             var buffer = new byte[4096];
             while (true)
@@ -42,7 +42,7 @@ namespace GameStandIn
                 {
                     pipe.WaitForConnection();
                     int count = pipe.Read(buffer, 0, buffer.Length);
-                    Console.Write(Encoding.Default.GetString(buffer, 0, count));
+                    received(Encoding.Default.GetString(buffer, 0, count));
                 }
             }
         }

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using System.Windows.Threading;
 
@@ -27,7 +26,7 @@ namespace NFS16_Cinematic_Tools.Tests
         public GameFixture()
         {
             // Serving commands first, so that the tool's first message is collected too.
-            new Thread(this.ServeCommands) { IsBackground = true }.Start();
+            new Thread(() => GameStandIn.Program.ServeCommands(this.Received)) { IsBackground = true }.Start();
 
             MainWindow window = null;
             var created = new ManualResetEventSlim();
@@ -92,19 +91,9 @@ namespace NFS16_Cinematic_Tools.Tests
             return true;
         }
 
-        // The tool connects once for each command and does not close its end: one read a connection.
-        private void ServeCommands()
+        private void Received(string command)
         {
-            var buffer = new byte[4096];
-            while (true)
-            {
-                using (var pipe = new NamedPipeServerStream("NFSCommandReceiver", PipeDirection.In))
-                {
-                    pipe.WaitForConnection();
-                    int count = pipe.Read(buffer, 0, buffer.Length);
-                    lock (this.commands) this.commands.Add(Encoding.Default.GetString(buffer, 0, count));
-                }
-            }
+            lock (this.commands) this.commands.Add(command);
         }
     }
 }
