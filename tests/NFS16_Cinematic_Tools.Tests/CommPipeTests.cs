@@ -46,7 +46,7 @@ namespace NFS16_Cinematic_Tools.Tests
             Assert.True(this.game.WaitFor(() => this.game.Commands.Length > 0));
             Assert.Equal("Knock Knock\n", this.game.Commands[0]);
 
-            this.game.Ui(() => { pipe.SendMessage("single\n"); return 0; });
+            this.game.Ui(() => pipe.SendMessage("single\n"));
             Assert.True(this.game.WaitFor(() => this.game.Commands.Contains("single\n")));
 
             int before = this.game.Commands.Length;
@@ -58,8 +58,6 @@ namespace NFS16_Cinematic_Tools.Tests
                 {
                     pipe.SendMessage(command);
                 }
-
-                return 0;
             });
             Assert.True(this.game.WaitFor(() => this.game.Commands.Length >= before + listed.Length));
             Assert.Equal(listed, this.game.Commands.Skip(before));

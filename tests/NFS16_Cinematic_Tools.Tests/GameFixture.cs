@@ -74,6 +74,11 @@ namespace NFS16_Cinematic_Tools.Tests
             return this.Window.Dispatcher.Invoke(read);
         }
 
+        public void Ui(Action act)
+        {
+            this.Window.Dispatcher.Invoke(act);
+        }
+
         /// <summary>Polls the condition on the window's thread until it holds or the time is up.</summary>
         public bool WaitFor(Func<bool> condition, double seconds = 5)
         {
