@@ -57,16 +57,17 @@ namespace NFS16_Cinematic_Tools.Tests
         /// </summary>
         public decimal Send(int dofType, string tag = "visualEnvironmentData")
         {
+            int marker = 1000 + ++this.sent;
             var values = Enumerable.Range(0, 124).Select(i => i.ToString()).ToArray();
             values[0] = tag;
-            values[1] = (1000 + Interlocked.Increment(ref this.sent)).ToString();
+            values[1] = marker.ToString();
             values[2] = "2,5";
             values[17] = "2";
             values[35] = dofType.ToString();
             values[102] = "3";
             values[103] = "1";
             this.game.WriteLine(string.Join(" ", values));
-            return decimal.Parse(values[1]);
+            return marker;
         }
 
         public T Ui<T>(Func<T> read)
