@@ -154,15 +154,17 @@ namespace NFS16_Cinematic_Tools
                 // Instancing the PipeSecurity allow another application (NFSU16) to connect with us.
                 var ps = new PipeSecurity();
                 // The Users group gets read, write and new-instance rights so that a process
-                // running as a normal user can connect to this pipe.
-                ps.AddAccessRule(new PipeAccessRule("Users",
+                // running as a normal user can connect to this pipe. The accounts are named by their
+                // well-known SIDs, since their names differ with the language of Windows.
+                ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null),
                     PipeAccessRights.ReadData | PipeAccessRights.WriteData | PipeAccessRights.ReadAttributes |
                     PipeAccessRights.WriteAttributes | PipeAccessRights.ReadExtendedAttributes |
                     PipeAccessRights.WriteExtendedAttributes | PipeAccessRights.CreateNewInstance |
                     PipeAccessRights.ReadPermissions, AccessControlType.Allow));
-                ps.AddAccessRule(new PipeAccessRule("CREATOR OWNER", PipeAccessRights.FullControl,
-                    AccessControlType.Allow));
-                ps.AddAccessRule(new PipeAccessRule("SYSTEM", PipeAccessRights.FullControl, AccessControlType.Allow));
+                ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.CreatorOwnerSid, null),
+                    PipeAccessRights.FullControl, AccessControlType.Allow));
+                ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null),
+                    PipeAccessRights.FullControl, AccessControlType.Allow));
 
                 // Settings the pipe mode, specifying options and buffers along with security.
                 var receiverpipe = new NamedPipeServerStream("NFSMessageSender", PipeDirection.InOut, 1,
