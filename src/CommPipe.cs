@@ -136,6 +136,7 @@ namespace NFS16_Cinematic_Tools
                 var bytes = Encoding.Default.GetBytes(this.MessageToSend);
                 sendpipe.Write(bytes, 0, bytes.Length);
                 sendpipe.Flush();
+                sendpipe.Dispose();
                 // Clearing the slot is the signal that SendMessage and MessageListWorker may place
                 // the next message.
                 this.MessageToSend = "";

@@ -31,7 +31,7 @@ namespace GameStandIn
             commands.Join();
         }
 
-        // The tool connects once for each command and does not close its end, so each connection
+        // The tool connects once for each command, writes it and closes its end, so each connection
         // gets one read, handed to received.
         public static void ServeCommands(Action<string> received)
         {
