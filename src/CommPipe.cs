@@ -26,7 +26,8 @@ namespace NFS16_Cinematic_Tools
         /// <summary>
         /// An empty string marks the single send slot as free. The sender thread writes whatever is
         /// here and then clears it. Because this starts non-empty, this text is the first message
-        /// sent once the command pipe accepts a connection.
+        /// sent once the command pipe accepts a connection. SendMessage and the list worker each
+        /// check and fill it under MessageList's lock, which also guards the list itself.
         /// </summary>
         private string MessageToSend = "Knock Knock\n";
 
@@ -96,10 +97,13 @@ namespace NFS16_Cinematic_Tools
             {
                 while (this.MessageList.Count > 0)
                 {
-                    if (this.MessageToSend == "")
+                    lock (this.MessageList)
                     {
-                        this.MessageToSend = this.MessageList[0];
-                        this.MessageList.RemoveAt(0);
+                        if (this.MessageToSend == "")
+                        {
+                            this.MessageToSend = this.MessageList[0];
+                            this.MessageList.RemoveAt(0);
+                        }
                     }
 
                     Thread.Sleep(10);
@@ -206,7 +210,11 @@ namespace NFS16_Cinematic_Tools
         {
             if (this.UseMessageList)
             {
-                this.MessageList.Add(command);
+                lock (this.MessageList)
+                {
+                    this.MessageList.Add(command);
+                }
+
                 if (!this.MessageListWorker.IsBusy)
                 {
                     this.MessageListWorker.RunWorkerAsync();
@@ -221,9 +229,12 @@ namespace NFS16_Cinematic_Tools
             }
             else
             {
-                if (this.MessageToSend == "")
+                lock (this.MessageList)
                 {
-                    this.MessageToSend = command;
+                    if (this.MessageToSend == "")
+                    {
+                        this.MessageToSend = command;
+                    }
                 }
             }
         }
