@@ -68,6 +68,7 @@ namespace NFS16_Cinematic_Tools
             this.MessageReceiver.DoWork += this.MessageReceiver_DoWork;
             this.MessageSender.DoWork += this.MessageSender_DoWork;
             this.MessageListWorker.DoWork += this.MessageListWorker_DoWork;
+            this.MessageListWorker.RunWorkerCompleted += this.MessageListWorker_RunWorkerCompleted;
             // Both workers loop forever. The receiver blocks waiting for the game, and the sender
             // polls the slot every millisecond.
             this.MessageReceiver.RunWorkerAsync();
@@ -118,6 +119,15 @@ namespace NFS16_Cinematic_Tools
 
         }
 
+        // A command queued after the worker's last look at the list found it still busy and
+        // started no run, so a new run sends it.
+        void MessageListWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (this.MessageList.Count > 0)
+            {
+                this.MessageListWorker.RunWorkerAsync();
+            }
+        }
 
         private void MessageSender_DoWork(object sender, DoWorkEventArgs e)
         {
