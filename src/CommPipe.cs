@@ -259,13 +259,12 @@ namespace NFS16_Cinematic_Tools
         /// </summary>
         private void CommParser(String input) // Converts data sent from CameraController to commands to interact with UI.
         {
-            var arguments = new List<String>();
             var en = new CultureInfo("en-US");
             // Commas become dots so that values written with a comma decimal separator still parse
             // under en-US, for example "0,5" becomes "0.5" and parses as 0.5. A comma is therefore
             // never usable as a field separator.
             input = input.Replace(',', '.');
-            arguments = input.Split(' ').ToList();
+            var arguments = input.Split(' ').ToList();
 
             if (arguments[0] == "visualEnvironmentData")
             {
