@@ -460,7 +460,7 @@ namespace NFS16_Cinematic_Tools
 
                     _instance.vignette_enable.IsChecked = Convert.ToBoolean(Byte.Parse(arguments[c++]));
 
-                }), new object[] { });
+                }));
             }
         }
     }
